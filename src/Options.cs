@@ -1,0 +1,13 @@
+using System.Security;
+
+namespace AlvaZo
+{
+    public delegate void OptionAction<TKey, TValue>(TKey key, TValue value);
+
+    public enum OptionValueType
+    {
+        None,
+        Optional,
+        Required,
+    }
+}
