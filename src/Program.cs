@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Mono.Options;
 
 namespace AlvaZo
 {
@@ -557,7 +558,7 @@ namespace AlvaZo
             {
                 StartInfo =
                 {
-                    FileName = Path.GetFileName(exeFilePath),
+                    FileName = exeFilePath,
                     WorkingDirectory = Path.GetDirectoryName(exeFilePath),
                     Arguments = args,
                     WindowStyle = ProcessWindowStyle.Minimized,
@@ -584,7 +585,7 @@ namespace AlvaZo
 
             if (string.IsNullOrEmpty(exeFilePath))
             {
-                exeFilePath = $"{Environment.CurrentDirectory}\\{DEFAULT_FILENAME}";
+                exeFilePath = Path.Combine(Environment.CurrentDirectory, DEFAULT_FILENAME);
             }
 
             if (string.IsNullOrEmpty(serverAddress))
