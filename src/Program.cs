@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Mono.Options;
 
@@ -150,37 +151,37 @@ namespace AlvaZo
 
             if (!string.IsNullOrEmpty(unityArgs.ServerConfigFilePath))
             {
-                args.Add($"-serverConfigFilePath {unityArgs.ServerConfigFilePath}");
+                args.Add($"-serverConfigFilePath \"{unityArgs.ServerConfigFilePath}\"");
             }
 
             if (!string.IsNullOrEmpty(unityArgs.OutputLogFilePath))
             {
-                args.Add($"-logFile {unityArgs.OutputLogFilePath}");
+                args.Add($"-logFile \"{unityArgs.OutputLogFilePath}\"");
             }
 
             if (!string.IsNullOrEmpty(unityArgs.LogArchivesDirectory))
             {
-                args.Add($"-logArchivesDirectory {unityArgs.LogArchivesDirectory}");
+                args.Add($"-logArchivesDirectory \"{Regex.Replace(unityArgs.LogArchivesDirectory, @"(\\+)$", "$1$1")}\""); // Trailing backslashes doubled, or they would escape the closing quote
             }
 
             if (!string.IsNullOrEmpty(unityArgs.PlayersLogFilePath))
             {
-                args.Add($"-playersLogFilePath {unityArgs.PlayersLogFilePath}");
+                args.Add($"-playersLogFilePath \"{unityArgs.PlayersLogFilePath}\"");
             }
 
             if (!string.IsNullOrEmpty(unityArgs.AdminCommandsLogFilePath))
             {
-                args.Add($"-adminCommandsLogFilePath {unityArgs.AdminCommandsLogFilePath}");
+                args.Add($"-adminCommandsLogFilePath \"{unityArgs.AdminCommandsLogFilePath}\"");
             }
 
             if (!string.IsNullOrEmpty(unityArgs.ChatLogFilePath))
             {
-                args.Add($"-chatLogFilePath {unityArgs.ChatLogFilePath}");
+                args.Add($"-chatLogFilePath \"{unityArgs.ChatLogFilePath}\"");
             }
 
             if (!string.IsNullOrEmpty(unityArgs.ScoreboardLogFilePath))
             {
-                args.Add($"-scoreboardLogFilePath {unityArgs.ScoreboardLogFilePath}");
+                args.Add($"-scoreboardLogFilePath \"{unityArgs.ScoreboardLogFilePath}\"");
             }
 
             args.Add($"-s \"{serverAddress}\"");

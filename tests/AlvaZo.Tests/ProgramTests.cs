@@ -124,8 +124,11 @@ namespace AlvaZo.Tests
         [Fact]
         public void StartsServerAndClientsThenKillsThem()
         {
+            // Paths with spaces; the archive folder ends in one backslash once Run's quoting has read the pair.
+            string outputLog = Path.Combine(Path.GetTempPath(), "output log.txt");
             string output = Run(Path.GetTempPath(), out bool ended, Game, "-s", "-t", "2", "-i", "1", "-n", "Srv",
-                "--startingships=4", "--serverheadless", "--botclient", "-l", "127.0.0.1");
+                "--startingships=4", "--serverheadless", "--botclient", "-l", "127.0.0.1",
+                "--outputLog=" + outputLog, @"--logArchivesDirectory=Archived Logs\\");
 
             Assert.Contains("Autostart server? True. Headless? True", output);
             Assert.Contains("Number of clients to open: 2", output);
@@ -133,6 +136,7 @@ namespace AlvaZo.Tests
             Assert.Equal(2, Regex.Matches(output, "Opening client").Count);
             Assert.Matches(@"stand-in: pid \d+, folder " + Regex.Escape(StubsDirectory) + @", args: \[Srv\] \[\|\] \[-startserver\] \[-batchmode\] \[-nographics\] \[-startingships\] \[4\] .* \[-l\] \[127\.0\.0\.1\]", output);
             Assert.Equal(2, Regex.Matches(output, @"args: \[-startclient\] \[-botclient\] .* \[-l\] \[127\.0\.0\.1\]").Count);
+            Assert.Equal(3, Regex.Matches(output, Regex.Escape($"[-logFile] [{outputLog}] [-logArchivesDirectory] [Archived Logs\\] [-s]")).Count);
             Assert.Contains("Killed 3 clients", output);
             Assert.True(ended, "a stand-in was still running after AlvaZo killed its clients");
         }
